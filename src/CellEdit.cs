@@ -6,7 +6,7 @@ namespace UzTranslit.Office {
 	/// One cell edit: the cell, a reader for its current text, the old and new text and its runs.
 	/// </summary>
 	internal sealed class CellEdit {
-		public object Cell;
+		public dynamic Cell;
 		/// <summary>
 		/// Read fetches the cell's current text when called, which may differ from Old or New.
 		/// </summary>

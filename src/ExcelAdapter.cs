@@ -69,5 +69,63 @@ namespace UzTranslit.Office
             stats.Ms = timer.ElapsedMilliseconds;
             return stats;
         }
+
+        // A shape's text edits are kept for undo only when there are any.
+        private static void Keep(Snapshot snap, TextEdits te)
+        {
+            if (te.Edits.Count > 0) snap.Texts.Add(te);
+        }
+
+        /// <summary>
+        /// Converts the text cells of a range area by area; changed neighbours in a row are
+        /// written as one span, formulas are left alone and rich text goes run by run.
+        /// </summary>
+        private static void Cells(dynamic xl, dynamic range, Mode mode, Stats st, Snapshot snap)
+        {
+            foreach (dynamic area in range.Areas)
+            {
+                object v = area.Value2;                  // bir marta o'qiymiz
+                object[,] grid = v as object[,];
+                int rows = grid == null ? 1 : grid.GetLength(0), cols = grid == null ? 1 : grid.GetLength(1);
+                dynamic ws = area.Worksheet;
+                int row0 = area.Row, col0 = area.Column;
+                for (int r = 1; r <= rows; r++)
+                {
+                    var olds = new List<string>();
+                    var news = new List<string>();
+                    int first = 0;
+                    for (int c = 1; c <= cols + 1; c++)
+                    {
+                        string text = c > cols ? null : (grid == null ? v : grid[r, c]) as string;
+                        string neu = string.IsNullOrEmpty(text) ? text : Native.Convert(text, mode.To, mode.Alphabet);
+                        bool part = neu != text;
+                        dynamic cell = part ? ws.Cells[row0 + r - 1, col0 + c - 1] : null;
+                        if (part && (bool)cell.HasFormula) { st.Formulas++; part = false; }
+                        bool rich = part && !Uniform(cell.Font);
+                        if (part && !rich)
+                        {
+                            if (olds.Count == 0) first = col0 + c - 1;
+                            olds.Add(text);
+                            news.Add(neu);
+                            continue;
+                        }
+                        if (olds.Count > 0) WriteSpan(ws, row0 + r - 1, first, olds, news, st, snap);
+                        olds = new List<string>();
+                        news = new List<string>();
+                        if (rich) Rich(cell, (Func<string>)(() => cell.Value2 as string), text, mode, st, snap);
+                    }
+                }
+            }
+        }
+
+        // One worksheet: its used range, the text of its shapes and its threaded comments.
+        private static void Sheet(dynamic xl, dynamic ws, Mode mode, Stats st, Snapshot snap)
+        {
+            Cells(xl, ws.UsedRange, mode, st, snap);
+            var getters = new List<Func<object>>();
+            foreach (dynamic shape in ws.Shapes) Text2.Shapes(shape, getters);
+            foreach (Func<object> get in getters) Keep(snap, Text2.Convert(get, mode, st));
+            Threaded(ws, mode, st, snap);
+        }
     }
 }

@@ -6,8 +6,6 @@ namespace UzTranslit.Office
     // Word COM reached with late binding.
     internal static partial class WordAdapter
     {
-        private const int XmlGroup = 50;
-
         private static void Main(dynamic story, int from, int to, int storyEnd, Mode mode, Stats st)
         {
             dynamic rng = story.Duplicate;

@@ -5,8 +5,6 @@ namespace UzTranslit.Office
 {
     static partial class WordAdapter
     {
-        const int wdCharacterFormatting = 13;
-
         static bool IsLocked(List<int[]> locked, int a, int b)
         {
             // A span counts as locked only when it lies wholly inside one locked interval.
