@@ -85,6 +85,10 @@ static class Program
         Console.WriteLine("--- document");
         Console.WriteLine(app.Dump());
         Console.WriteLine("--- status bar: " + app.StatusBar);
+        // Office unloads the add-in when it closes: shutdown, then disconnection (0: host shutdown).
+        Console.WriteLine("> unload");
+        addin.OnBeginShutdown(ref custom);
+        addin.OnDisconnection(0, ref custom);
         return 0;
     }
 

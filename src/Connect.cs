@@ -197,7 +197,7 @@ namespace UzTranslit.Office
                 }
 
                 // Word reports converted paragraphs; the other hosts report edited items.
-                string report = stats.Edits == 0 ? cat.Get("msg.nothing")
+                string report = stats.Edits + stats.XmlInserts == 0 ? cat.Get("msg.nothing")
                     : host == Host.Word ? cat.Get("msg.done").Replace("{n}", stats.Paragraphs.ToString())
                     : cat.Get("msg.done_items").Replace("{n}", stats.Edits.ToString());
                 if (stats.Skipped > 0) report += " " + cat.Get("msg.skipped").Replace("{n}", stats.Skipped.ToString());
