@@ -90,10 +90,15 @@ namespace UzTranslit.Office
                     edit.Runs.Add(new object[] { runs[i][0], words[i], done[i] });
                 }
 
-            // Verifies the cell now reads as the concatenated result. On mismatch it throws before
-            // recording, so the snapshot never holds an edit the cell does not show.
-            if (read() != edit.New)
+            // Verifies the cell now reads as the concatenated result. On mismatch the rewrites have
+            // already changed the cell, so the edit is recorded with the text the cell shows and
+            // no runs, and the rollback writes the old text back whole.
+            string now = read();
+            if (now != edit.New)
+            {
+                edit.New = now; edit.Runs = null; snap.Cells.Add(edit);
                 throw new InvalidOperationException("rich text did not take the new text");
+            }
 
             snap.Cells.Add(edit);
             st.Rich++;

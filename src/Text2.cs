@@ -81,6 +81,7 @@ namespace UzTranslit.Office
             foreach (int p in rec.ParaNew.Keys)
             {
                 List<RunEdit> pe = rec.Edits.FindAll(e => e.Para == p);
+                int ok = 0;
                 try
                 {
                     dynamic para = doc.Paragraphs[p];
@@ -97,10 +98,10 @@ namespace UzTranslit.Office
                         int delta = 0;
                         for (int k = i + 1; k < pe.Count; k++) delta += pe[k].New.Length - pe[k].Old.Length;
                         RewriteAt(para, pe[i].Start + delta, pe[i].New, pe[i].Old);
-                        done++;
+                        done++; ok++;
                     }
                 }
-                catch { failed += pe.Count; }
+                catch { failed += pe.Count - ok; }
             }
             return new int[] { done, failed };
         }

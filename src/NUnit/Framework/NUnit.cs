@@ -133,7 +133,7 @@ namespace NUnit.Framework
 		/// actual dereferences null and throws NullReferenceException.
 		/// </summary>
 		public static void AreEqual(EqualConstraint expected, object actual, string message) {
-			if (expected == null && actual == null) return;
+			if ((expected == null || expected.Expected == null) && actual == null) return;
 			if (expected.Expected == null || actual == null || !expected.Expected.Equals(actual)) throw new AssertionException(message ?? String.Format("Expected {0}, got {1}", expected.Expected == null ? "null" : expected.Expected, actual == null ? "null" : actual));
 		}
 
@@ -144,7 +144,7 @@ namespace NUnit.Framework
 		}
 
 		public static void AreNotEqual(EqualConstraint expected, object actual) {
-			if (expected == null && actual == null) throw new AssertionException(String.Format("Expected not {0}, got {1}", expected == null ? "null" : expected.Expected, actual == null ? "null" : actual));
+			if ((expected == null || expected.Expected == null) && actual == null) throw new AssertionException(String.Format("Expected not {0}, got {1}", expected == null ? "null" : expected.Expected, actual == null ? "null" : actual));
 			if (expected != null && expected.Expected != null && actual != null && expected.Expected.Equals(actual)) throw new AssertionException(String.Format("Expected not {0}, got {1}", expected == null ? "null" : expected.Expected, actual == null ? "null" : actual));
 		}
 
