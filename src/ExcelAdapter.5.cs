@@ -90,17 +90,17 @@ namespace UzTranslit.Office
                     edit.Runs.Add(new object[] { runs[i][0], words[i], done[i] });
                 }
 
-            // Verifies the cell now reads as the concatenated result. On mismatch the rewrites have
-            // already changed the cell, so the edit is recorded with the text the cell shows and
-            // no runs, and the rollback writes the old text back whole.
+            // The rewrites have already changed the cell, so the edit is recorded before the check
+            // that the cell reads as the concatenated result. On mismatch it keeps the text the
+            // cell shows and no runs, so the rollback writes the old text back whole.
+            snap.Cells.Add(edit);
             string now = read();
             if (now != edit.New)
             {
-                edit.New = now; edit.Runs = null; snap.Cells.Add(edit);
+                edit.New = now; edit.Runs = null;
                 throw new InvalidOperationException("rich text did not take the new text");
             }
 
-            snap.Cells.Add(edit);
             st.Rich++;
             st.Edits++;
         }
