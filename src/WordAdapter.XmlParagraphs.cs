@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace UzTranslit.Office
 {
-	// WordAdapter.cs — the Word object model adapter.
+	// WordAdapter — the Word object model adapter.
 	//
 	// Word-specific glue between the Word object model and the converter.
 	// Paragraph ranges of a story are classified from their WordOpenXML. Runs of
