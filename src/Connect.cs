@@ -168,10 +168,9 @@ namespace UzTranslit.Office
                         if ((int)sel.Start == (int)sel.End)
                         {
                             int answer = Ui.Ask(Caption, cat.Get("msg.fast_prompt"));
-                            // 2 and 6 are the Cancel and Yes results of the prompt; any other
-                            // answer converts without the fast path.
-                            if (answer == 2) return;              // user chose Cancel
-                            yes = answer == 6;                    // user chose Yes
+                            // Any answer other than Cancel or Yes converts without the fast path.
+                            if (answer == Ui.Cancel) return;
+                            yes = answer == Ui.Yes;
                         }
                     }
                     stats = WordAdapter.Convert(word, Mode.Parse(mode), false, Caption, yes);
@@ -188,9 +187,9 @@ namespace UzTranslit.Office
                         try { asked = (long)((dynamic)app).Selection.CountLarge == 1; } catch { }
                         if (asked) {
                             int answer = Ui.Ask(Caption, cat.Get("msg.excel_scope"));
-                            if (answer == 2) return;              // Cancel
+                            if (answer == Ui.Cancel) return;
                             // Yes widens the scope to the whole workbook, No to the active sheet.
-                            scope = answer == 6 ? "workbook" : "sheet";
+                            scope = answer == Ui.Yes ? "workbook" : "sheet";
                         }
                     }
                     stats = Other(mode, scope);

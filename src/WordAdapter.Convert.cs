@@ -13,7 +13,7 @@ namespace UzTranslit.Office
         {
             if (app.Documents.Count == 0) throw new UserMessage("msg.no_document");
             dynamic doc = app.ActiveDocument;
-            if (doc.ProtectionType != -1) throw new UserMessage("msg.protected");
+            if (doc.ProtectionType != wdNoProtection) throw new UserMessage("msg.protected");
             dynamic sel = app.Selection;
             // An empty selection (Start == End) means the whole document is converted, the same as
             // an explicit whole-document request.
@@ -93,9 +93,8 @@ namespace UzTranslit.Office
                 foreach (dynamic r in stories) {
                     st.Stories++;
                     int start = (int) r.Start, end = (int) r.End;
-                    // Story type 1 is the main text story; only it takes the Main path, and only
-                    // when wasTrack is set.
-                    if (wasTrack && (int) r.StoryType == 1) {
+                    // Only the main text story takes the Main path, and only when wasTrack is set.
+                    if (wasTrack && (int) r.StoryType == wdMainTextStory) {
                         Main(r, start, end, (int) doc.Content.End, mode, st);
                     }
                     else {
