@@ -17,10 +17,10 @@ namespace UzTranslit.Office
         }
         public static int[] Restore(dynamic app, Snapshot snap)
         {
-            int rs = 0, rf = 0; bool su = true;
+            int restored = 0, failed = 0; bool screen = true;
             // The current setting is saved so the finally block can put it back even if the
             // restore throws.
-            try { su = app.ScreenUpdating; app.ScreenUpdating = false; } catch { }
+            try { screen = app.ScreenUpdating; app.ScreenUpdating = false; } catch { }
             try
             {
                 // Cells are undone in reverse order of recording.
@@ -31,7 +31,7 @@ namespace UzTranslit.Office
                     {
                         // A cell whose text no longer matches the converted value was edited
                         // since, so it is counted as failed and left untouched.
-                        if (ce.Read() != ce.New) { rf++; continue; }   // hujayra keyin o'zgargan — tegmaymiz
+                        if (ce.Read() != ce.New) { failed++; continue; }   // hujayra keyin o'zgargan — tegmaymiz
                         if (ce.Runs == null)
                         {
                             ce.Cell.Value2 = ce.Old;
@@ -52,21 +52,21 @@ namespace UzTranslit.Office
                                 RewriteChars(ce.Cell, (int)ce.Runs[i2][0] + add, (string)ce.Runs[i2][2], (string)ce.Runs[i2][1]);
                             }
                         }
-                        rs++;
+                        restored++;
                     }
-                    catch { rf++; }
+                    catch { failed++; }
                 }
                 for (int i = snap.Spans.Count - 1; i >= 0; i--)
                 {
-                    try { int[] r = RestoreSpan(snap.Spans[i]); rs += r[0]; rf += r[1]; }
-                    catch { rf += snap.Spans[i].New.Length; }
+                    try { int[] r = RestoreSpan(snap.Spans[i]); restored += r[0]; failed += r[1]; }
+                    catch { failed += snap.Spans[i].New.Length; }
                 }
-                foreach (var t in snap.Texts) { int[] r = Text2.Restore(t); rs += r[0]; rf += r[1]; }
-                foreach (var otr in snap.Other) { try { otr(); rs++; } catch { rf++; } }
+                foreach (var t in snap.Texts) { int[] r = Text2.Restore(t); restored += r[0]; failed += r[1]; }
+                foreach (var other in snap.Other) { try { other(); restored++; } catch { failed++; } }
             }
-            finally { try { app.ScreenUpdating = su; } catch { } }
+            finally { try { app.ScreenUpdating = screen; } catch { } }
             // The result is {restored, failed}.
-            return new[] { rs, rf };
+            return new[] { restored, failed };
         }
     }
 }

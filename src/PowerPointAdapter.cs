@@ -106,13 +106,13 @@ namespace UzTranslit.Office
 
         public static int[] Restore(Snapshot snap)
         {
-            int r = 0, v = 0;
+            int restored = 0, failed = 0;
             foreach (TextEdits te in snap.Texts)
             {
                 int[] rv = Text2.Restore(te);
-                r += rv[0]; v += rv[1];
+                restored += rv[0]; failed += rv[1];
             }
-            return new[] { r, v };
+            return new[] { restored, failed };
         }
 
         static void Slide(dynamic slide, List<Func<object>> ranges)

@@ -21,7 +21,7 @@ namespace UzTranslit.Office
                 int rc = para.Runs.Count;
                 if (rc == 0) continue;
                 string[] rtexts = new string[rc];
-                bool[] isruns = new bool[rc];
+                bool[] flags = new bool[rc];
                 int[] off = new int[rc];
                 // Offsets are 1-based character positions within the paragraph, matching the
                 // Characters indexer; for runs "ab" and "cde" they are 1 and 3.
@@ -29,11 +29,11 @@ namespace UzTranslit.Office
                 for (int i = 1; i <= rc; i++)
                 {
                     rtexts[i - 1] = (string)para.Runs[i].Text ?? "";
-                    isruns[i - 1] = true;
+                    flags[i - 1] = true;
                     off[i - 1] = cur;
                     cur += rtexts[i - 1].Length;
                 }
-                string[] outs = Native.ConvertRuns(rtexts, isruns, mode.To, mode.Alphabet);
+                string[] outs = Native.ConvertRuns(rtexts, flags, mode.To, mode.Alphabet);
                 st.Paragraphs++;
                 if (outs == null) { st.Skipped++; continue; }
                 bool did = false;

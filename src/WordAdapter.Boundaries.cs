@@ -11,38 +11,38 @@ namespace UzTranslit.Office
         private static void Boundaries(dynamic range, SortedSet<int> cuts, List<int[]> locked)
         {
             // Maydon kodi qulflanadi; natija matni bo'lsa, faqat uning chegaralari qulflanadi.
-            foreach (dynamic b in range.Fields)
+            foreach (dynamic field in range.Fields)
             {
-                int c = b.Code.Start;
-                int e = b.Code.End;
-                dynamic result = b.Result;
-                int s = result.Start;
-                int n = result.End;
+                int codeStart = field.Code.Start;
+                int codeEnd = field.Code.End;
+                dynamic result = field.Result;
+                int resultStart = result.Start;
+                int resultEnd = result.End;
                 // Result starting at or after the code's end means the field shows its result:
                 // lock from the opening field character through the code, plus the closing
                 // character.
-                if (s >= e)
+                if (resultStart >= codeEnd)
                 {
-                    locked.Add(new int[] { c - 1, s });
-                    locked.Add(new int[] { n, n + 1 });
+                    locked.Add(new int[] { codeStart - 1, resultStart });
+                    locked.Add(new int[] { resultEnd, resultEnd + 1 });
                 }
                 else
                 {
                     // Without a shown result, the whole field, both field characters included,
                     // stays untouched.
-                    locked.Add(new int[] { c - 1, e + 1 });
+                    locked.Add(new int[] { codeStart - 1, codeEnd + 1 });
                 }
             }
-            foreach (dynamic p in range.Bookmarks)
+            foreach (dynamic bookmark in range.Bookmarks)
             {
-                cuts.Add((int)p.Start);
-                cuts.Add((int)p.End);
+                cuts.Add((int)bookmark.Start);
+                cuts.Add((int)bookmark.End);
             }
             try
             {
-                foreach (dynamic r in range.Comments)
+                foreach (dynamic comment in range.Comments)
                 {
-                    dynamic scope = r.Scope;
+                    dynamic scope = comment.Scope;
                     cuts.Add((int)scope.Start);
                     cuts.Add((int)scope.End);
                 }

@@ -22,7 +22,7 @@ namespace UzTranslit.Office
             if (tracked) throw new UserMessage("msg.tracked");
             // True only when fast mode is on and the document is not tracking revisions; this
             // gates the Main path and the SmartCutPaste change.
-            bool wasTrack = fast && !((bool) doc.TrackRevisions);
+            bool fastPath = fast && !((bool) doc.TrackRevisions);
 
             Stats st = new Stats();
             Stopwatch sw = Stopwatch.StartNew();
@@ -83,7 +83,7 @@ namespace UzTranslit.Office
                 opts.CheckSpellingAsYouType = false;
                 opts.CheckGrammarAsYouType = false;
             } catch { }
-            if (wasTrack) { try { opts.SmartCutPaste = false; } catch { } }
+            if (fastPath) { try { opts.SmartCutPaste = false; } catch { } }
             // Show hidden bookmarks; restored afterwards.
             dynamic bms = doc.Bookmarks;
             bool shHidden = (bool) bms.ShowHidden;
@@ -93,8 +93,8 @@ namespace UzTranslit.Office
                 foreach (dynamic r in stories) {
                     st.Stories++;
                     int start = (int) r.Start, end = (int) r.End;
-                    // Only the main text story takes the Main path, and only when wasTrack is set.
-                    if (wasTrack && (int) r.StoryType == wdMainTextStory) {
+                    // Only the main text story takes the Main path, and only when fastPath is set.
+                    if (fastPath && (int) r.StoryType == wdMainTextStory) {
                         Main(r, start, end, (int) doc.Content.End, mode, st);
                     }
                     else {
@@ -120,7 +120,7 @@ namespace UzTranslit.Office
                     opts.CheckSpellingAsYouType = spell;
                     opts.CheckGrammarAsYouType = gram;
                 } catch { }
-                if (wasTrack) { try { opts.SmartCutPaste = smart; } catch { } }
+                if (fastPath) { try { opts.SmartCutPaste = smart; } catch { } }
                 try { app.ScreenUpdating = screen; } catch { }
             }
             st.Ms = sw.ElapsedMilliseconds;

@@ -30,8 +30,8 @@ namespace UzTranslit.Office
 			range.SetRange(ps[i][0], ps[j - 1][1] - 1);
 			string before = (string)range.WordOpenXML;
 			XmlDocument doc = WordXml.Load(before);
-			bool[] from = WordXml.Classify(doc, j - i);
-			if (from == null) {
+			bool[] safe = WordXml.Classify(doc, j - i);
+			if (safe == null) {
 				// The classifier rejected the range: split it, later half first,
 				// down to single paragraphs, which are converted run by run.
 				if (j - i == 1) {
@@ -47,29 +47,29 @@ namespace UzTranslit.Office
 			// earlier paragraph positions stay valid.
 			int k = j;
 			while (k > i) {
-				int c2 = k;
-				bool from2 = from[k - 1 - i];
-				while (k > i && from[k - 1 - i] == from2)
+				int groupEnd = k;
+				bool groupSafe = safe[k - 1 - i];
+				while (k > i && safe[k - 1 - i] == groupSafe)
 					k--;
-				if (!from2) {
-					PerRun(story, ps[k][0], ps[c2 - 1][1], mode, st);
+				if (!groupSafe) {
+					PerRun(story, ps[k][0], ps[groupEnd - 1][1], mode, st);
 					continue;
 				}
 				int r = ps[k][0];
-				int e = ps[c2 - 1][1] - 1;
+				int e = ps[groupEnd - 1][1] - 1;
 				range.SetRange(r, e);
 				string cur = (string)range.Text;
-				XmlDocument xs = k == i && c2 == j ? doc : WordXml.Load((string)range.WordOpenXML);
+				XmlDocument xs = k == i && groupEnd == j ? doc : WordXml.Load((string)range.WordOpenXML);
 				string fixedPoint, observed;
-				string xNew = WordXml.Convert(xs, c2 - k, mode, out fixedPoint, out observed);
+				string xNew = WordXml.Convert(xs, groupEnd - k, mode, out fixedPoint, out observed);
 				// observed is the text the converter read from the XML; if it differs from the
 				// live range text, the XML cannot be trusted to cover the same characters, so the
 				// group falls back to the per-run path.
 				if (xNew == null || observed != cur) {
 					st.XmlMismatch++;
-					PerRun(story, ps[k][0], ps[c2 - 1][1], mode, st);
+					PerRun(story, ps[k][0], ps[groupEnd - 1][1], mode, st);
 				} else if (cur == fixedPoint) {
-					st.Paragraphs += c2 - k;
+					st.Paragraphs += groupEnd - k;
 				} else {
 					try {
 						range.InsertXML(xNew);
@@ -83,12 +83,12 @@ namespace UzTranslit.Office
 						// the error and convert the paragraphs run by run instead.
 						st.XmlRefused++;
 						st.Refused = "0x" + ex.ErrorCode.ToString("X8") + "@" + ps[k][0].ToString();
-						PerRun(story, r, ps[c2 - 1][1], mode, st);
+						PerRun(story, r, ps[groupEnd - 1][1], mode, st);
 						continue;
 					}
 					st.XmlInserts++;
-					st.XmlParagraphs += c2 - k;
-					st.Paragraphs += c2 - k;
+					st.XmlParagraphs += groupEnd - k;
+					st.Paragraphs += groupEnd - k;
 					// Check that the inserted text is exactly the converted text.
 					range.SetRange(r, r + fixedPoint.Length + 1);
 					string after = (string)range.Text;
@@ -99,11 +99,11 @@ namespace UzTranslit.Office
 							x++;
 						// The message shows up to 40 characters, starting 20 before the first
 						// difference, e.g. a difference at 50 shows 30..69.
-						int from3 = Math.Max(0, x - 20);
+						int shownFrom = Math.Max(0, x - 20);
 						throw new InvalidOperationException(
 							"InsertXML changed the text at " + (r + x).ToString() +
-							": '" + Show(after.Substring(from3, Math.Min(40, after.Length - from3))) +
-							"' instead of '" + Show(expect.Substring(from3, Math.Min(40, expect.Length - from3))) + "'");
+							": '" + Show(after.Substring(shownFrom, Math.Min(40, after.Length - shownFrom))) +
+							"' instead of '" + Show(expect.Substring(shownFrom, Math.Min(40, expect.Length - shownFrom))) + "'");
 					}
 				}
 			}
