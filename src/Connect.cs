@@ -230,7 +230,7 @@ namespace UzTranslit.Office
         {
             if (host == Host.Excel)
                 return (string)((dynamic)app).ActiveWorkbook.FullName;
-            return (string)PowerPointAdapter.Presentation((dynamic)app).FullName;
+            return (string)PowerPointAdapter.Presentation(app).FullName;
         }
 
         // Excel and PowerPoint
@@ -242,13 +242,12 @@ namespace UzTranslit.Office
             Stats stats;
             try
             {
-                dynamic result =
+                stats =
                       host == Host.Excel ? ExcelAdapter.Convert(app, Mode.Parse(mode), scope, snap)
                     : host == Host.PowerPoint ? PowerPointAdapter.Convert(app, Mode.Parse(mode), scope, snap)
-                    : (object)null;
+                    : null;
                 // A null result (host neither Excel nor PowerPoint) is turned into an exception,
                 // which also restores whatever the snapshot holds.
-                stats = result;
                 if (stats == null) throw new InvalidOperationException("unsupported host");
             }
             catch { Restore(snap); throw; }
@@ -260,9 +259,8 @@ namespace UzTranslit.Office
 
         int[] Restore(Snapshot snap)
         {
-            dynamic result = host == Host.Excel ? ExcelAdapter.Restore(app, snap)
-                                                : PowerPointAdapter.Restore(snap);
-            return result;
+            return host == Host.Excel ? ExcelAdapter.Restore(app, snap)
+                                      : PowerPointAdapter.Restore(snap);
         }
 
         int[] UndoNow()

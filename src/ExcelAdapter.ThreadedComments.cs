@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Win32;
 
 namespace UzTranslit.Office
 {
@@ -29,11 +28,10 @@ namespace UzTranslit.Office
                         string neu = Native.Convert(old, mode.To, mode.Alphabet);
                         if (neu == old) continue;
                         c.Text(neu);
-                        dynamic keep = c;
                         snap.Other.Add(new Action(() => {
                             // The undo puts the old text back only while the comment still holds
                             // the converted text, so a later edit is never overwritten.
-                            if ((string)keep.Text() == neu) keep.Text(old);
+                            if ((string)c.Text() == neu) c.Text(old);
                         }));
                         st.Edits++;
                     }

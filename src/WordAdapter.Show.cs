@@ -1,5 +1,3 @@
-using UzTranslit.Office;
-
 namespace UzTranslit.Office
 {
     internal static partial class WordAdapter

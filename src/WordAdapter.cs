@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Xml.XPath;
 
 namespace UzTranslit.Office
 {
